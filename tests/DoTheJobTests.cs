@@ -66,13 +66,13 @@ namespace ApplicationLogic.Tests
     }
 
     [Fact]
-    public void countLoweredDuringRunEndsAtNextStep()
+    public void countLoweredDuringRunStillEndsWithDone()
     {
+      // lowered inside step 2, before that step's check
+      job.Progress += new EventHandler<ProgressInfo>((sender, p) => { if (p.Done == 2) job.Count = 1; });
       job.Count = 100;
       job.start();
-      Assert.Equal("1/100 2/100", next(2));
-      job.Count = 1;
-      Assert.Equal("3/1 Done", next(2));
+      Assert.Equal("1/100 2/100 Done", next(3));
     }
 
     [Fact]
@@ -83,5 +83,6 @@ namespace ApplicationLogic.Tests
       job.start();
       Assert.Equal("Done", next(1));
     }
+
   }
 }
