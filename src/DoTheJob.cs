@@ -73,7 +73,7 @@ namespace ApplicationLogic
     // public methods
     public void start()
     {
-      // Calling start() twice without stop() attaches someJob twice, advancing two steps per tick.
+      t.Elapsed -= new ElapsedEventHandler(this.someJob);  // a second start() attaches someJob once only.
       t.Elapsed += new ElapsedEventHandler(this.someJob);  // this is necessary because stop() detach timer.
       t.Start();
     }

@@ -84,5 +84,14 @@ namespace ApplicationLogic.Tests
       Assert.Equal("Done", next(1));
     }
 
+    [Fact]
+    public void secondStartStepsOnce()
+    {
+      job.Count = 3;
+      job.start();
+      job.start();
+      Assert.Equal("1/3 2/3 3/3 Done", next(4));
+      Assert.True(quiet());
+    }
   }
 }
