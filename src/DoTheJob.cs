@@ -53,8 +53,12 @@ namespace ApplicationLogic
     private Timer t = new Timer(100);
     
     // method called by timer
+    // Synchronized runs one tick, or one stop, at a time, so overlapping ticks cannot race on done.
+    [MethodImpl(MethodImplOptions.Synchronized)]
     private void someJob(Object sender, EventArgs e)
     {
+      if (!t.Enabled)
+        return;     // a tick that waited out a stop makes no step
       done++;       // every cycle the process make progress
       
       // Copied to a local so an unsubscribe between the null check and the call cannot null the
@@ -84,6 +88,7 @@ namespace ApplicationLogic
     }
     
     // private methods
+    [MethodImpl(MethodImplOptions.Synchronized)]
     private void stop(EventHandler stopEvent)
     {
       t.Elapsed -= new ElapsedEventHandler(this.someJob); // this is necessary because start() reset() time and make undefined progress.

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Concurrent;
+using System.Threading;
 using ApplicationLogic;
 using Xunit;
 
@@ -73,6 +74,18 @@ namespace ApplicationLogic.Tests
       job.Count = 100;
       job.start();
       Assert.Equal("1/100 2/100 Done", next(3));
+    }
+
+    [Fact]
+    public void slowProgressHandlerStepsInTurnAndEndsOnce()
+    {
+      // each step outlasts the 100 ms interval; enough pool threads let the ticks overlap
+      ThreadPool.SetMinThreads(16, 16);
+      job.Progress += new EventHandler<ProgressInfo>((sender, p) => { Thread.Sleep(250); events.Add("slept"); });
+      job.Count = 3;
+      job.start();
+      Assert.Equal("1/3 slept 2/3 slept 3/3 slept Done", next(7));
+      Assert.True(quiet());
     }
 
     [Fact]
